@@ -1,0 +1,48 @@
+using System.Runtime.InteropServices;
+
+namespace NativeLibrary
+{
+	public partial class IniFileSection
+	{
+		private IniFile _iniFile;
+		private string _sectionName;
+		public string SectionName
+		{
+			get
+			{
+				string p = _sectionName;
+				return p;
+			}
+		}
+		/// <summary>
+		/// A lightweight view over one section; nothing is read until a value is requested.
+		/// </summary>
+		public IniFileSection(IniFile iniFile, string sectionName)
+		{
+			_iniFile = iniFile;
+			_sectionName = sectionName;
+		}
+		public string ReadString(string valueName)
+		{
+			// Passes null as the default, so a missing value comes back as null.
+			string p = ReadString(valueName, null);
+			return p;
+		}
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool ReadBool(string valueName, [MarshalAs(UnmanagedType.U1)] bool defaultValue)
+		{
+			int val;
+			if (defaultValue)
+			{
+				val = 1;
+			}
+			else
+			{
+				val = 0;
+			}
+			// Only a stored 1 counts as true. Any other number, such as 2 or -1, reads as false.
+			bool result = ReadInt(valueName, val) == 1;
+			return result;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace NativeLibrary
+{
+	public enum LicenseType
+	{
+		Permanent,
+		Evaluation,
+		Temporary
+	}
+}

@@ -1,0 +1,12 @@
+namespace NativeLibrary
+{
+	public enum Product
+	{
+		Undefined,
+		UserLock,
+		RemoteExec,
+		EvenTrigger,
+		FileAudit,
+		WinReporter
+	}
+}

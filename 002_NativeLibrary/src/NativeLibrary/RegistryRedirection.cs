@@ -1,0 +1,9 @@
+namespace NativeLibrary
+{
+	public enum RegistryRedirection
+	{
+		Disable,
+		To64bits,
+		To32bits
+	}
+}

@@ -1,0 +1,19 @@
+using System.Runtime.CompilerServices;
+using Microsoft.VisualC;
+
+namespace std
+{
+	[NativeCppClass]
+	[DebugInfoInPDB]
+	[MiscellaneousBits(64)]
+	internal struct CopyableNativeStructA
+	{
+		[SpecialName]
+		public unsafe static void AssignFrom(CopyableNativeStructA* target, CopyableNativeStructA* source)
+		{
+			// Copies the native value through the unmanaged helper; both pointers must point at
+			// valid instances of this struct.
+			Module1.bfx(target, source);
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
+using ObtaTia.DocumentLibrary.DocumentExecution;
+
+namespace ObtaTia.RemoteExecConsole {
+	public class AboutForm : global::ObtaTia.DocumentLibrary.DialogFormBase {
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public AboutForm() {
+			// Core controls are hidden before the layout fixes the size.
+			this.HideCoreControls();
+			InitializeLayout();
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void closeButton_Click(object sender, EventArgs e) {
+            // Creating the splash screen runs its startup loading again. The 200 ms sleep blocks
+            // the UI thread, and DoEvents lets the splash paint before it is disposed along with
+            // this form.
+            global::RemoteExecConsole.SplashScreen SPC = new global::RemoteExecConsole.SplashScreen();
+			SPC.Show();
+			System.Threading.Thread.Sleep(200);
+			System.Windows.Forms.Application.DoEvents();
+			SPC.Dispose();
+			this.Dispose();
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void contactLink_OpenLink(object sender, OpenLinkEventArgs e) {
+            // The clicked text is replaced with the fixed contact address before it is opened.
+            e.EditValue = "http://www.vendor.example/contact";
+			ObtaTia.DocumentLibrary.Services.FileHandler.TryInvokeExternalProgram(e.EditValue.ToString());
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		protected override void Dispose(bool disposing) {
+			base.Dispose(disposing);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void InitializeLayout() {
+			nonResizable();
+		}
+	}
+}

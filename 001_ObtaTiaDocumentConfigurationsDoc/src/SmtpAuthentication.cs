@@ -1,4 +1,3 @@
-using NativeLibraryDebugging;
 using System.Xml.Serialization;
 
 namespace ObtaTia.DocumentConfigurations.DocumentConfigurations
@@ -6,7 +5,7 @@ namespace ObtaTia.DocumentConfigurations.DocumentConfigurations
     /// <summary>
     /// Member order fixes the underlying values: None=0, Windows=1, ProvideCredentials=2.
     /// </summary>
-    internal enum SmtpAuthentication
+    public enum SmtpAuthentication
     {
         None,
         Windows,

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace NativeLibrary
@@ -27,6 +29,32 @@ namespace NativeLibrary
 			// Passes null as the default, so a missing value comes back as null.
 			string p = ReadString(valueName, null);
 			return p;
+		}
+		/// <summary>
+		/// Reads the file anew on each call; section and value names ignore case.
+		/// </summary>
+		public string ReadString(string valueName, string defaultValue)
+		{
+			bool inSection = false;
+			foreach (string line in File.ReadAllLines(_iniFile.FileName))
+			{
+				string text = line.Trim();
+				if (text.StartsWith("[") && text.EndsWith("]"))
+				{
+					inSection = string.Equals(text.Substring(1, text.Length - 2).Trim(), _sectionName, StringComparison.OrdinalIgnoreCase);
+				}
+				else if (inSection && text.IndexOf('=') > 0
+					&& string.Equals(text.Substring(0, text.IndexOf('=')).Trim(), valueName, StringComparison.OrdinalIgnoreCase))
+				{
+					return text.Substring(text.IndexOf('=') + 1).Trim();
+				}
+			}
+			return defaultValue;
+		}
+		public int ReadInt(string valueName, int defaultValue)
+		{
+			int value;
+			return int.TryParse(ReadString(valueName, null), out value) ? value : defaultValue;
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool ReadBool(string valueName, [MarshalAs(UnmanagedType.U1)] bool defaultValue)

@@ -161,5 +161,50 @@ namespace NativeLibrary
 			}
 			return result;
 		}
+			/// <summary>
+		/// Checks a typed key for the product. The key is not decoded here: the key checks receive
+		/// only its length.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe static bool CheckKey(Product product, string key, ref LicenseInformation licenseInformation)
+		{
+			MtYJTggSEsU keyData = new MtYJTggSEsU { KeyLength = key.Length };
+			switch (product)
+			{
+				case Product.RemoteExec:
+					return CheckRemoteExecKeyVersions(&keyData, ref licenseInformation);
+				case Product.WinReporter:
+					return CheckWinReporterKeyVersions(&keyData, ref licenseInformation);
+				default:
+					return Refuse(KeyStatus.Invalid, ref licenseInformation);
+			}
+		}
+		// The key and evaluation algorithms are not in the source: each check stays in force and
+		// refuses.
+		private static bool CheckRemoteExecEvaluation(ref LicenseInformation licenseInformation)
+		{
+			return Refuse(KeyStatus.Expired, ref licenseInformation);
+		}
+		private static bool CheckWinReporterEvaluation(ref LicenseInformation licenseInformation)
+		{
+			return Refuse(KeyStatus.Expired, ref licenseInformation);
+		}
+		private unsafe static bool CheckRemoteExecKey(MtYJTggSEsU* keyData, KeyVersion keyVersion, ref LicenseInformation licenseInformation)
+		{
+			return Refuse(KeyStatus.Invalid, ref licenseInformation);
+		}
+		private unsafe static bool CheckWinReporterKey(MtYJTggSEsU* keyData, KeyVersion keyVersion, ref LicenseInformation licenseInformation)
+		{
+			return Refuse(KeyStatus.Invalid, ref licenseInformation);
+		}
+		private static bool Refuse(KeyStatus keyStatus, ref LicenseInformation licenseInformation)
+		{
+			if (licenseInformation == null)
+			{
+				licenseInformation = new LicenseInformation();
+			}
+			licenseInformation.KeyStatus = keyStatus;
+			return false;
+		}
 	}
 }

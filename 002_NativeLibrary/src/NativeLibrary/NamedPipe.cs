@@ -20,6 +20,11 @@ namespace NativeLibrary
 			}
 		}
 
+		public static void InitCrypt()
+		{
+			Module1.CryptInitialized = true;
+		}
+
 		public static void UninitCrypt()
 		{
 			Module1.avx();

@@ -358,7 +358,7 @@ namespace RemoteExecApp
                 // suppresses it.
                 ProgressLevel progressLevel = targetConfig.TargetItems.Length == 1 && targetConfig.TargetItems[0] is NetComputerItem
                     ? ProgressLevel.None
-                    : ProgressLevel.Normal;
+                    : ProgressLevel.Full;
                 if (config.Console)
                 {
                     progressLevel = ProgressLevel.None;

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ObtaTia.DocumentLibrary.DocumentConfigurations;
 using ObtaTia.DocumentLibrary.Publishing;
 
-namespace ObtaTia.DocumentLibrary
+namespace ObtaTia.DocumentLibrary.DocumentConfigurations
 {
 	public enum DocumentTypeCategory
 	{
@@ -31,6 +32,10 @@ namespace ObtaTia.DocumentLibrary
 		string FileName { get; set; }
 	}
 
+}
+
+namespace ObtaTia.DocumentLibrary
+{
 	public static class ApplicationTree
 	{
 		public static List<IContainerConfiguration> CreateTopLevelConfigurations(DocumentTypeCategory category)

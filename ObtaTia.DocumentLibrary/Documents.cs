@@ -6,7 +6,7 @@ namespace ObtaTia.DocumentLibrary.Documents
 	public abstract class Element
 	{
 		[XmlAttribute]
-		public string Name;
+		public string Name { get; set; }
 
 		public override string ToString() => Name;
 	}

@@ -70,7 +70,7 @@ namespace ObtaTia.DocumentLibrary
 		public static void InitLogFile()
 		{
 			LogFile = Path.Combine(ApplicationDataFolder, ApplicationName + ".log");
-			Trace.Listeners.Add(new TextWriterTraceListener(LogFile));
+			Trace.Listeners.Add(new TextWriterTraceListener(new StreamWriter(LogFile, true)));
 			Trace.AutoFlush = true;
 		}
 	}

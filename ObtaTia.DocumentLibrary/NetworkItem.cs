@@ -7,7 +7,7 @@ namespace ObtaTia.DocumentLibrary
 	public abstract class NetworkItem
 	{
 		[XmlAttribute]
-		public string Name;
+		public string Name { get; set; }
 
 		public override string ToString() => Name;
 	}

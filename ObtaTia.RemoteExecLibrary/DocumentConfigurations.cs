@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using ObtaTia.DocumentLibrary;
+using ObtaTia.DocumentLibrary.DocumentConfigurations;
 using ObtaTia.DocumentLibrary.Documents;
 
 namespace ObtaTia.RemoteExecLibrary.DocumentConfigurations
@@ -63,24 +64,24 @@ namespace ObtaTia.RemoteExecLibrary.DocumentConfigurations
 	[XmlInclude(typeof(FileExecutionTargetConfig)), XmlInclude(typeof(PopupTargetConfig)), XmlInclude(typeof(SystemActionTargetConfig))]
 	public abstract class RemoteExecutionConfigBase : Common
 	{
-		public bool NoLogs;
+		public bool NoLogs { get; set; }
 		/// <summary>The program's console output is the result, and the command line lists each computer.</summary>
-		public bool Console;
+		public bool Console { get; set; }
 		public NetworkItem[] TargetItems { get; set; }
 	}
 
 	public class FileExecutionTargetConfig : RemoteExecutionConfigBase, ITargetConfig
 	{
-		public string FileName;
-		public string Arguments;
-		public string Directory;
-		public string User;
-		public string Verb;
-		public ContextEnum Context;
-		public CopyModeType CopyMode;
-		public bool Reboot;
-		public bool WaitExit = true;
-		public bool Auto = true;
+		public string FileName { get; set; }
+		public string Arguments { get; set; }
+		public string Directory { get; set; }
+		public string User { get; set; }
+		public string Verb { get; set; }
+		public ContextEnum Context { get; set; }
+		public CopyModeType CopyMode { get; set; }
+		public bool Reboot { get; set; }
+		public bool WaitExit { get; set; } = true;
+		public bool Auto { get; set; } = true;
 
 		public FileExecutionTargetConfig() { }
 		public FileExecutionTargetConfig(string fileName) { FileName = fileName; }
@@ -88,27 +89,27 @@ namespace ObtaTia.RemoteExecLibrary.DocumentConfigurations
 
 	public class PopupTargetConfig : RemoteExecutionConfigBase, ITargetConfig
 	{
-		public string PopupMessage;
-		public string PopupTitle;
+		public string PopupMessage { get; set; }
+		public string PopupTitle { get; set; }
 	}
 
 	public class SystemActionTargetConfig : RemoteExecutionConfigBase, ITargetConfig
 	{
-		public SystemActionType SystemAction;
-		public bool RebootIfNeeded;
-		public ExecutionMode ExecutionMode;
-		public NotifyMode NotifyMode;
-		public double NotificationTime;
-		public int WaitTimeOut;
-		public WaitEnd WaitEndDuring;
-		public string Message;
-		public bool Force;
+		public SystemActionType SystemAction { get; set; }
+		public bool RebootIfNeeded { get; set; }
+		public ExecutionMode ExecutionMode { get; set; }
+		public NotifyMode NotifyMode { get; set; }
+		public double NotificationTime { get; set; }
+		public int WaitTimeOut { get; set; }
+		public WaitEnd WaitEndDuring { get; set; }
+		public string Message { get; set; }
+		public bool Force { get; set; }
 	}
 
 	/// <summary>Actions run in turn on each target.</summary>
 	public class RemoteExecutionJob : RemoteExecutionConfigBase, ITargetConfig
 	{
-		public List<RemoteExecutionConfigBase> Actions = new List<RemoteExecutionConfigBase>();
+		public List<RemoteExecutionConfigBase> Actions { get; set; } = new List<RemoteExecutionConfigBase>();
 	}
 
 	/// <summary>A top-level folder of the tree: published actions, or published jobs.</summary>

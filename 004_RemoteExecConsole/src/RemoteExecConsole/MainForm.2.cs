@@ -3,21 +3,19 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using ObtaTia.DocumentLibrary.Forms;
-using DevExpress.Utils;
+using NativeLibrary;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using ObtaTia.DocumentLibrary.Documents;
 using ObtaTia.DocumentLibrary.DocumentConfigurations;
 using ObtaTia.DocumentLibrary;
-using DevExpress.Skins;
-using ObtaTia.DocumentLibrary.DocumentExecution;
 
 namespace RemoteExecConsole {
 	/// <summary>
 	/// Main console window. It sets up the shared document library for the remote execute product,
 	/// then wires the publish button, hides the unused bar items and allows only a single instance.
 	/// </summary>
-	public class MainForm : MainFormBase {
+	public partial class MainForm : MainFormBase {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void Dispose(bool disposing) {
 			base.Dispose(disposing);
@@ -41,6 +39,7 @@ namespace RemoteExecConsole {
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public MainForm() {
+			InitializeComponent();
 			// Runs before the bar items below are wired and hidden.
 			InitializeApplication();
 			// 
@@ -73,6 +72,11 @@ namespace RemoteExecConsole {
 			this.SplashScreenType = typeof(RemoteExecConsole.SplashScreen);
 
 			this.IsSingleInstance = true;
+		}
+
+		/// <summary>The window's pipe encryption ends with it.</summary>
+		private void MainForm_ApplicationClosing(object sender, System.ComponentModel.CancelEventArgs e) {
+			NamedPipe.UninitCrypt();
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

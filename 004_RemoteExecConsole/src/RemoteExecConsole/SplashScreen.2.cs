@@ -1,11 +1,11 @@
-using System;
 using ObtaTia.DocumentLibrary;
 using ObtaTia.DocumentLibrary.Services;
 
 namespace RemoteExecConsole {
-	public class SplashScreen : global::ObtaTia.DocumentLibrary.SplashScreenBase {
+	public partial class SplashScreen : global::ObtaTia.DocumentLibrary.SplashScreenBase {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public SplashScreen() {
+			InitializeComponent();
 			LoadStartupInformation();
 		}
 

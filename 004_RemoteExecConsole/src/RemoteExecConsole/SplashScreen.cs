@@ -1,6 +1,3 @@
-using System.ComponentModel;
-using System.Windows.Forms;
-using ObtaTia.DocumentLibrary;
 
 namespace RemoteExecConsole
 {
@@ -8,16 +5,8 @@ namespace RemoteExecConsole
     /// All splash behaviour comes from SplashScreenBase; this class only supplies the designer
     /// setup and name.
     /// </summary>
-    public class SplashScreen : ObtaTia.DocumentLibrary.SplashScreenBase
+    public partial class SplashScreen : ObtaTia.DocumentLibrary.SplashScreenBase
     {
-        #region Construction
-
-        public SplashScreen()
-        {
-            InitializeComponent();
-        }
-
-        #endregion
         #region Component Designer generated code
 
         private void InitializeComponent()
@@ -32,11 +21,5 @@ namespace RemoteExecConsole
 
         #endregion
 
-        #region Dipose
-        protected override void Dispose( bool disposing )
-        {
-            base.Dispose( disposing );
-        }
-        #endregion
     }
 }

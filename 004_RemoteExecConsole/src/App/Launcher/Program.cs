@@ -9,6 +9,7 @@ using ObtaTia.RemoteExecLibrary.Forms;
 using ObtaTia.RemoteExecLibrary;
 using NativeLibrary;
 using RemoteExecConsole;
+using RemoteExecuter = ObtaTia.RemoteExecLibrary.RemoteExecuter;
 
 namespace App.Launcher
 {

@@ -1,15 +1,13 @@
 using System;
-using System.Windows.Forms;
-using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using ObtaTia.DocumentLibrary.DocumentExecution;
 
 namespace ObtaTia.RemoteExecConsole {
-	public class AboutForm : global::ObtaTia.DocumentLibrary.DialogFormBase {
+	public partial class AboutForm : global::ObtaTia.DocumentLibrary.DialogFormBase {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public AboutForm() {
 			// Core controls are hidden before the layout fixes the size.
 			this.HideCoreControls();
+			InitializeComponent();
 			InitializeLayout();
 		}
 

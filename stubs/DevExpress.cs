@@ -59,7 +59,7 @@ namespace DevExpress.XtraEditors.Controls
 
 namespace DevExpress.XtraEditors
 {
-	/// <summary>A link whose click raises OpenLink; the handler opens the link.</summary>
+	/// <summary>A link whose click raises OpenLink, whose handler opens the link and may replace it.</summary>
 	public class HyperLinkEdit : LinkLabel
 	{
 		public event OpenLinkEventHandler OpenLink;
@@ -69,7 +69,9 @@ namespace DevExpress.XtraEditors
 		protected override void OnClick(EventArgs e)
 		{
 			base.OnClick(e);
-			OpenLink?.Invoke(this, new OpenLinkEventArgs(EditValue));
+			OpenLinkEventArgs args = new OpenLinkEventArgs(EditValue);
+			OpenLink?.Invoke(this, args);
+			EditValue = args.EditValue;
 		}
 	}
 }

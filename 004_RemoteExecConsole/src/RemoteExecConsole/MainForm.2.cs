@@ -9,6 +9,7 @@ using DevExpress.XtraTreeList.Nodes;
 using ObtaTia.DocumentLibrary.Documents;
 using ObtaTia.DocumentLibrary.DocumentConfigurations;
 using ObtaTia.DocumentLibrary;
+using DevExpress.Skins;
 
 namespace RemoteExecConsole {
 	/// <summary>

@@ -1,6 +1,14 @@
-using ObtaTia.DocumentLibrary.Forms;
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
 
 using DevExpress.XtraBars;
+using DevExpress.XtraTreeList.Nodes;
+using DevExpress.XtraTreeList;
+using ObtaTia.DocumentLibrary;
+using ObtaTia.DocumentLibrary.Forms;
+using ObtaTia.DocumentLibrary.DocumentConfigurations;
+using ObtaTia.RemoteExecConsole;
 
 namespace RemoteExecConsole
 {

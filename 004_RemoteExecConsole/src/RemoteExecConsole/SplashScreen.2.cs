@@ -1,3 +1,4 @@
+using System;
 using ObtaTia.DocumentLibrary;
 using ObtaTia.DocumentLibrary.Services;
 

@@ -1,4 +1,8 @@
 
+using System.ComponentModel;
+using System.Windows.Forms;
+using ObtaTia.DocumentLibrary;
+
 namespace RemoteExecConsole
 {
     /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 
 namespace ObtaTia.RemoteExecConsole {

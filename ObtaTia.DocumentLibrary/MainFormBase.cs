@@ -170,8 +170,6 @@ namespace ObtaTia.DocumentLibrary.Forms
 
 		private Type newDocumentType;
 
-		public IReadOnlyList<string> RecentDocuments => mnuRecent.DropDownItems.Cast<ToolStripItem>().Select(item => item.Text).ToList();
-
 		protected virtual void LoadIntegratedConfigurations(TreeListNode ApplicationRootNode, ref List<IContainerConfiguration> containers)
 		{
 		}

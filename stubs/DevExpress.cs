@@ -199,8 +199,6 @@ namespace DevExpress.XtraTreeList
 			AllowDrop = true;
 		}
 
-		public TreeListNode FocusedNode => SelectedNode as TreeListNode;
-
 		protected override void OnItemDrag(ItemDragEventArgs e)
 		{
 			base.OnItemDrag(e);

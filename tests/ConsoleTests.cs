@@ -29,6 +29,7 @@ public class TestMainForm : MainForm
 	public ServerConsole Server => serverConsole;
 	public BarButtonItem PublishItem => mnuItemPublish;
 	public string OpenFileName => fileName;
+	public List<string> RecentDocuments => mnuRecent.DropDownItems.Cast<ToolStripItem>().Select(item => item.Text).ToList();
 	public BarItem[] HiddenItems => new[] { barItem_Launch, barItem_Help, barItem_ExecuteTest };
 	public void Open(string file) => LoadFromFile(file);
 	public void DragOnto(TreeListNode node, TreeListNode target, int keyState)

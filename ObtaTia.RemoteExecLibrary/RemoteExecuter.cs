@@ -115,7 +115,7 @@ namespace ObtaTia.RemoteExecLibrary.RemoteExecuter
 					fileName = Path.Combine(RemoteComputer.CopyToTarget(computer, Path.GetDirectoryName(Path.GetFullPath(fileName))), Path.GetFileName(fileName));
 				}
 				RemoteComputer.Record(computer, string.Format("program {0} {1} context={2} user={3} password={4} auto={5} verb={6}",
-					fileName, file.Arguments, file.Context, file.User, RemoteExecutionManager.CurrentPassword == null ? "none" : "given", file.Auto, file.Verb));
+					fileName, file.Arguments, file.Context, file.User, engine.Password == null ? "none" : "given", file.Auto, file.Verb));
 				string output;
 				item.ExitCode = RemoteComputer.Run(computer, fileName, file.Arguments, file.Directory, file.Verb, file.WaitExit, () => engine.Cancelled, out output);
 				item.Description = engine.Config.Console && output != null ? output : "Exit code " + item.ExitCode;
@@ -163,6 +163,8 @@ namespace ObtaTia.RemoteExecLibrary.RemoteExecuter
 		public readonly IExecutionForm Form;
 		public readonly SortedList<string, ExecutionItemStatus> Items = new SortedList<string, ExecutionItemStatus>(StringComparer.OrdinalIgnoreCase);
 		public bool Cancelled { get; private set; }
+		/// <summary>The password for this run, read once when it starts.</summary>
+		public string Password { get; private set; }
 
 		public RemoteExecutionEngine(RemoteExecutionConfigBase config, IExecutionForm form)
 		{
@@ -186,6 +188,7 @@ namespace ObtaTia.RemoteExecLibrary.RemoteExecuter
 
 		public void ExecuteOperation()
 		{
+			Password = RemoteExecutionManager.CurrentPassword;
 			foreach (string computer in ExpandTargets(((ITargetConfig)Config).TargetItems))
 			{
 				Items[computer] = new ExecutionItemStatus { ComputerName = computer };

@@ -11,6 +11,6 @@ internal struct CopyableNativeStructC
 	{
 		// Copies the native value through the unmanaged helper; both pointers must point at valid
 		// instances of this struct.
-		Module1.btm(target, source);
+		NativeMethods.Assign(target, source);
 	}
 }

@@ -7,7 +7,7 @@ namespace NativeLibrary
 {
 	public class NamedPipe : IDisposable
 	{
-		private unsafe hwqnqWv4ND* _crypt;
+		private unsafe CryptContext* _crypt;
 		public SafeFileHandle _Handle;
 		public bool ClientNegotiation;
 
@@ -22,12 +22,12 @@ namespace NativeLibrary
 
 		public static void InitCrypt()
 		{
-			Module1.CryptInitialized = true;
+			NativeMethods.CryptInitialized = true;
 		}
 
 		public static void UninitCrypt()
 		{
-			Module1.avx();
+			NativeMethods.UninitCrypt();
 		}
 
 		public unsafe bool IsEncrypted
@@ -38,7 +38,7 @@ namespace NativeLibrary
 				bool result;
 				// A pipe still in client negotiation counts as unencrypted, even when a crypt
 				// context exists.
-				if (_crypt != null && Module1.awj(_crypt) != 0 && !ClientNegotiation)
+				if (_crypt != null && NativeMethods.HasCryptKey(_crypt) != 0 && !ClientNegotiation)
 				{
 					result = true;
 				}
@@ -91,12 +91,12 @@ namespace NativeLibrary
 			_Handle = null;
 			if (_crypt != null)
 			{
-				hwqnqWv4ND* ptr = _crypt;
+				CryptContext* ptr = _crypt;
 				void* ptr2;
 				if (ptr != null)
 				{
 					// The 1 argument asks the native helper to delete the object.
-					ptr2 = Module1.bpx(ptr, 1u);
+					ptr2 = NativeMethods.DeleteCrypt(ptr, 1u);
 				}
 				else
 				{

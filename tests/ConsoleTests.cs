@@ -232,7 +232,7 @@ public class ConsoleTests
 		second.Show();
 		Application.DoEvents();
 		Assert.False(second.Visible);
-		Assert.False(Module1.CryptInitialized);
+		Assert.False(NativeMethods.CryptInitialized);
 		Assert.True(form.Visible);
 	}
 }

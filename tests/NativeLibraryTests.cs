@@ -61,9 +61,9 @@ public class NativeLibraryTests
 	{
 		using (new InitPipeCrypt())
 		{
-			Assert.True(Module1.CryptInitialized);
+			Assert.True(NativeMethods.CryptInitialized);
 		}
-		Assert.False(Module1.CryptInitialized);
+		Assert.False(NativeMethods.CryptInitialized);
 
 		FileStream stream = File.Create(Path.GetTempFileName());
 		SafeFileHandle handle = stream.SafeFileHandle;

@@ -13,7 +13,7 @@ namespace std
 		{
 			// Copies the native value through the unmanaged helper; both pointers must point at
 			// valid instances of this struct.
-			Module1.bfx(target, source);
+			NativeMethods.Assign(target, source);
 		}
 	}
 }

@@ -10,8 +10,7 @@ namespace NativeLibrary
 		{
 			get
 			{
-				string p = _fileName;
-				return p;
+				return _fileName;
 			}
 		}
 		public IniFile(string fileName)
@@ -27,8 +26,7 @@ namespace NativeLibrary
 		public IniFileSection GetSection(string sectionName)
 		{
 			// Returns a new view on each call; sections are not cached.
-			IniFileSection p = new IniFileSection(this, sectionName);
-			return p;
+			return new IniFileSection(this, sectionName);
 		}
 	}
 }

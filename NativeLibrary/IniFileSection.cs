@@ -12,8 +12,7 @@ namespace NativeLibrary
 		{
 			get
 			{
-				string p = _sectionName;
-				return p;
+				return _sectionName;
 			}
 		}
 		/// <summary>
@@ -27,8 +26,7 @@ namespace NativeLibrary
 		public string ReadString(string valueName)
 		{
 			// Passes null as the default, so a missing value comes back as null.
-			string p = ReadString(valueName, null);
-			return p;
+			return ReadString(valueName, null);
 		}
 		/// <summary>
 		/// Reads the file anew on each call; section and value names ignore case.
@@ -59,18 +57,8 @@ namespace NativeLibrary
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool ReadBool(string valueName, [MarshalAs(UnmanagedType.U1)] bool defaultValue)
 		{
-			int val;
-			if (defaultValue)
-			{
-				val = 1;
-			}
-			else
-			{
-				val = 0;
-			}
 			// Only a stored 1 counts as true. Any other number, such as 2 or -1, reads as false.
-			bool result = ReadInt(valueName, val) == 1;
-			return result;
+			return ReadInt(valueName, defaultValue ? 1 : 0) == 1;
 		}
 	}
 }

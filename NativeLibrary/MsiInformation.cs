@@ -6,16 +6,14 @@ public class MsiInformation
 	{
 		get
 		{
-			string p = _ProductId;
-			return p;
+			return _ProductId;
 		}
 	}
 	public string ProductName
 	{
 		get
 		{
-			string p = _ProductName;
-			return p;
+			return _ProductName;
 		}
 	}
 }

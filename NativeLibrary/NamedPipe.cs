@@ -15,8 +15,7 @@ namespace NativeLibrary
 		{
 			get
 			{
-				SafeFileHandle p = _Handle;
-				return p;
+				return _Handle;
 			}
 		}
 
@@ -35,18 +34,9 @@ namespace NativeLibrary
 			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
-				bool result;
 				// A pipe still in client negotiation counts as unencrypted, even when a crypt
 				// context exists.
-				if (_crypt != null && NativeMethods.HasCryptKey(_crypt) != 0 && !ClientNegotiation)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return _crypt != null && NativeMethods.HasCryptKey(_crypt) != 0 && !ClientNegotiation;
 			}
 		}
 		public bool IsConnected
@@ -54,18 +44,8 @@ namespace NativeLibrary
 			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
-				int num;
 				// A handle that is null, closed or invalid all count as disconnected.
-				if (_Handle != null && !_Handle.IsClosed && !_Handle.IsInvalid)
-				{
-					num = 1;
-				}
-				else
-				{
-					num = 0;
-				}
-				bool result = num != 0;
-				return result;
+				return _Handle != null && !_Handle.IsClosed && !_Handle.IsInvalid;
 			}
 		}
 		public unsafe NamedPipe(SafeFileHandle handle)
@@ -91,17 +71,8 @@ namespace NativeLibrary
 			_Handle = null;
 			if (_crypt != null)
 			{
-				CryptContext* ptr = _crypt;
-				void* ptr2;
-				if (ptr != null)
-				{
-					// The 1 argument asks the native helper to delete the object.
-					ptr2 = NativeMethods.DeleteCrypt(ptr, 1u);
-				}
-				else
-				{
-					ptr2 = null;
-				}
+				// The 1 argument asks the native helper to delete the object.
+				NativeMethods.DeleteCrypt(_crypt, 1u);
 				_crypt = null;
 			}
 		}

@@ -25,7 +25,7 @@ namespace DevExpress.Skins
 namespace DevExpress.UserSkins
 {
 	/// <summary>The skin assembly's marker type.</summary>
-	public class DalneZa
+	public class BonusSkins
 	{
 	}
 }

@@ -84,7 +84,7 @@ namespace App.Launcher
 				}
 
 				NativeLibrary.NamedPipe.InitCrypt();
-				DevExpress.Skins.SkinManager.Default.RegisterAssembly(typeof(DevExpress.UserSkins.DalneZa).Assembly);
+				DevExpress.Skins.SkinManager.Default.RegisterAssembly(typeof(DevExpress.UserSkins.BonusSkins).Assembly);
 				DevExpress.Skins.SkinManager.EnableFormSkins();
 				System.Windows.Forms.Application.EnableVisualStyles();
 				System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);

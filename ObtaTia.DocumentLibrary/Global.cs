@@ -25,7 +25,7 @@ namespace ObtaTia.DocumentLibrary
 
 		public static string RegistryPath => @"SOFTWARE\ObtaTia\" + ApplicationName;
 
-		public static void InitEvenLog(string source)
+		public static void InitEventLog(string source)
 		{
 			EventLogSource = source;
 		}

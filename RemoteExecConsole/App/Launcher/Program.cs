@@ -24,7 +24,7 @@ namespace App.Launcher
 			try
 			{
 				Global.ApplicationName = StringResources.GetString(1236);
-				Global.InitEvenLog(StringResources.GetString(1260));
+				Global.InitEventLog(StringResources.GetString(1260));
 				Global.ApplicationIcon = StringResources.GetString(1284);
 				Global.ApplicationRootIcon = StringResources.GetString(1396);
 				Global.ReportHeaderImage = StringResources.GetString(1516);

@@ -42,7 +42,7 @@ namespace ObtaTia.DocumentLibrary.Forms
 	/// <summary>Page 0: shows the configuration selected in the tree.</summary>
 	public class ServerConsole : PropertyGrid
 	{
-		public object Buildpack
+		public object SelectedConfiguration
 		{
 			get => SelectedObject;
 			set => SelectedObject = value;
@@ -158,7 +158,7 @@ namespace ObtaTia.DocumentLibrary.Forms
 			treeListConfig.DragOver += (sender, e) => treeListConfig_DragOver(sender, e);
 			treeListConfig.DragDrop += (sender, e) => treeListConfig_DragDrop(sender, e);
 			treeListConfig.AfterSelect += (sender, e) => Try(() =>
-				serverConsole.Buildpack = e.Node is IServerAssignmentObject configuration ? DocumentTreeHelper.LoadDocument(configuration.FileName) : null);
+				serverConsole.SelectedConfiguration = e.Node is IServerAssignmentObject configuration ? DocumentTreeHelper.LoadDocument(configuration.FileName) : null);
 
 			TabPage serverPage = new TabPage("Server console");
 			serverPage.Controls.Add(serverConsole);

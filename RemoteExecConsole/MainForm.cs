@@ -95,13 +95,13 @@ namespace RemoteExecConsole {
 			}
 		
 			try {
-				// Page 0 publishes the server console's Buildpack, and any other page publishes
-				// the selected document. If Buildpack is not an Element, the cast yields null and
-				// null is passed on.
+				// Page 0 publishes the server console's selected configuration, and any other page
+				// publishes the selected document. If that configuration is not an Element, the cast
+				// yields null and null is passed on.
 				switch(tabPageControl.SelectedPageIndex) {
 					// Server Console
 					case 0:
-						ObtaTia.DocumentLibrary.Publishing.PublishHandler.Instance.TryPublish(serverConsole.Buildpack as Element);
+						ObtaTia.DocumentLibrary.Publishing.PublishHandler.Instance.TryPublish(serverConsole.SelectedConfiguration as Element);
 						break;
 
 					// Document Page

@@ -18,11 +18,11 @@ namespace ObtaTia.RemoteExecConsole {
             // Creating the splash screen runs its startup loading again. The 200 ms sleep blocks
             // the UI thread, and DoEvents lets the splash paint before it is disposed along with
             // this form.
-            global::RemoteExecConsole.SplashScreen SPC = new global::RemoteExecConsole.SplashScreen();
-			SPC.Show();
+            global::RemoteExecConsole.SplashScreen splashScreen = new global::RemoteExecConsole.SplashScreen();
+			splashScreen.Show();
 			System.Threading.Thread.Sleep(200);
 			System.Windows.Forms.Application.DoEvents();
-			SPC.Dispose();
+			splashScreen.Dispose();
 			this.Dispose();
 		}
 

@@ -17,12 +17,10 @@ namespace RemoteExecConsole {
 	/// then wires the publish button, hides the unused bar items and allows only a single instance.
 	/// </summary>
 	public partial class MainForm : MainFormBase {
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void Dispose(bool disposing) {
 			base.Dispose(disposing);
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void InitializeApplication() {
 			// Configuration paths use this scheme, and one alternate scheme is also listed.
 			ObtaTia.DocumentLibrary.Services.ApplicationPathHandler.Scheme = "remoteconfig";
@@ -38,7 +36,6 @@ namespace RemoteExecConsole {
 			base.ApplicationClosing += new ApplicationClosingHandler(MainForm_ApplicationClosing);
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public MainForm() {
 			InitializeComponent();
 			// Runs before the bar items below are wired and hidden.
@@ -80,12 +77,10 @@ namespace RemoteExecConsole {
 			NamedPipe.UninitCrypt();
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void barButtonPublish_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e) {
 			PublishSelectedDocument();
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void PublishSelectedDocument() {
 			// The Publish menu item's visibility is the edition check. When it is hidden, the
 			// enterprise-required message is shown and nothing is published.
@@ -118,13 +113,11 @@ namespace RemoteExecConsole {
 			}
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void LoadIntegratedConfigurations(TreeListNode ApplicationRootNode, ref List<IContainerConfiguration> containers) {
 			// Only top-level configurations of the RemoteExecute category are added to the tree.
 			containers.AddRange(ApplicationTree.CreateTopLevelConfigurations(DocumentTypeCategory.RemoteExecute));
 		}
 		
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void DisplayLicense() {
 			// License and About show the same modal dialog, which is disposed when it closes.
 			using(global::ObtaTia.RemoteExecConsole.AboutForm aboutFormInstance = new global::ObtaTia.RemoteExecConsole.AboutForm())
@@ -133,29 +126,24 @@ namespace RemoteExecConsole {
 			}
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void DisplayAbout() {
 			using(global::ObtaTia.RemoteExecConsole.AboutForm aboutFormInstance = new global::ObtaTia.RemoteExecConsole.AboutForm()) {
 				aboutFormInstance.ShowDialog();
 			}
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void treeListConfig_BeforeDragNode(object sender, BeforeDragNodeEventArgs e) {
 			base.treeListConfig_BeforeDragNode(sender, e);
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void treeListConfig_DragDrop(object sender, DragEventArgs e) {
 			base.treeListConfig_DragDrop(sender, e);
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void treeListConfig_DragOver(object sender, DragEventArgs e) {
 			base.treeListConfig_DragOver(sender, e);
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void LoadFromFile(string fileName) {
 			base.LoadFromFile(fileName);
 

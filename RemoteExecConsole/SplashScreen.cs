@@ -4,18 +4,15 @@ using ObtaTia.DocumentLibrary.Services;
 
 namespace RemoteExecConsole {
 	public partial class SplashScreen : global::ObtaTia.DocumentLibrary.SplashScreenBase {
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public SplashScreen() {
 			InitializeComponent();
 			LoadStartupInformation();
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void Dispose(bool disposing) {
 			base.Dispose(disposing);
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void LoadStartupInformation() {
 			// Order matters: configuration files are preloaded, the share status is set and the
 			// loading message is shown before the main form configuration is initialized.

@@ -18,7 +18,7 @@ namespace App.Launcher
 		/// <summary>
 		/// The main entry point for the application.
 		/// </summary>
-		[STAThread, System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		[STAThread]
 		static void Main(string[] args)
 		{
 			try

@@ -5,7 +5,6 @@ using DevExpress.XtraEditors.Controls;
 
 namespace ObtaTia.RemoteExecConsole {
 	public partial class AboutForm : global::ObtaTia.DocumentLibrary.DialogFormBase {
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public AboutForm() {
 			// Core controls are hidden before the layout fixes the size.
 			this.HideCoreControls();
@@ -13,7 +12,6 @@ namespace ObtaTia.RemoteExecConsole {
 			InitializeLayout();
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void closeButton_Click(object sender, EventArgs e) {
             // Creating the splash screen runs its startup loading again. The 200 ms sleep blocks
             // the UI thread, and DoEvents lets the splash paint before it is disposed along with
@@ -26,19 +24,16 @@ namespace ObtaTia.RemoteExecConsole {
 			this.Dispose();
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void contactLink_OpenLink(object sender, OpenLinkEventArgs e) {
             // The clicked text is replaced with the fixed contact address before it is opened.
             e.EditValue = "http://www.vendor.example/contact";
 			ObtaTia.DocumentLibrary.Services.FileHandler.TryInvokeExternalProgram(e.EditValue.ToString());
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override void Dispose(bool disposing) {
 			base.Dispose(disposing);
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void InitializeLayout() {
 			nonResizable();
 		}
